@@ -1,0 +1,116 @@
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.IO;
+using System.Linq;
+using IniParser.Model;
+
+namespace automath
+{
+    class Program
+    {
+        static void Main(string[] args)
+        {
+            int numPeoblems = 50;
+            int minValue = 1;
+            int maxValue = 20;
+            char[] operators = { '+', '-', '*', '/' };
+
+            string configFilePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "config.ini");
+            if (File.Exists(configFilePath))
+            {
+                ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+                var parser = new IniParser.FileIniDataParser();
+                IniData data = parser.ReadFile(configFilePath);
+
+                // Settings are assigned one at a time, so a parse failure keeps those already read
+                // and leaves the rest at their defaults.
+                try
+                {
+                    numPeoblems = int.Parse(data["Settings"]["NumProblems"]);
+                    minValue = int.Parse(data["Settings"]["MinValue"]);
+                    maxValue = int.Parse(data["Settings"]["MaxValue"]);
+                    // Only the first character of each comma-separated item is kept, so spaces in
+                    // the setting become operators; an empty item throws and lands in the catch
+                    // below.
+                    operators = data["Settings"]["Operators"].Split(',').Select(c => c[0]).ToArray();
+                }
+                catch(Exception ex)
+                {
+                    Console.WriteLine("无法解析配置文件：" + ex.Message);
+                }
+            }
+            else
+            {
+                Console.WriteLine("找不到配置文件，请检查！");
+            }
+
+            List<string> problems = new List<string>();
+            Random random = new Random();
+
+            for (int i = 0; i < numPeoblems; i++)
+            {
+                // The upper bound of Random.Next is exclusive, so adding 1 makes maxValue
+                // reachable; with the defaults both operands fall in 1 to 20.
+                int num1 = random.Next(minValue, maxValue + 1);
+                int num2 = random.Next(minValue, maxValue + 1);
+                char op = operators[random.Next(operators.Length)];
+
+                string expression = string.Format("{0} {1} {2}", num1, op, num2);
+                string answer = "";
+
+                switch (op)
+                {
+                    case '+':
+                        answer = (num1 + num2).ToString();
+                        break;
+                    case '-':
+                        answer = (num1 - num2).ToString();
+                        break;
+                    case '*':
+                        answer = (num1 * num2).ToString();
+                        break;
+                    case '/':
+                        // A zero divisor is possible when the range includes 0 and throws
+                        // DivideByZeroException. Integer division truncates: 17 ÷ 5 gives 3 ... 2.
+                        int quotient = num1 / num2;
+                        int remainder = num1 % num2;
+                        expression = string.Format("{0} ÷ {1}", num1, num2);
+                        answer = string.Format("{0} ... {1}", quotient, remainder);
+                        break;
+                }
+
+                problems.Add(expression + " = " + answer);
+            }
+            
+            string fileNameWithAnswer = string.Format("{0:yyyyMMddHHmmss}_有答案.txt", DateTime.Now);
+            string filePathWithAnswer = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, fileNameWithAnswer);
+
+            using (StreamWriter sw = File.CreateText(filePathWithAnswer))
+            {
+                foreach (string problem in problems)
+                {
+                    sw.WriteLine(problem);
+                }
+            }
+
+            // DateTime.Now is read again, so this timestamp can differ by a second from the answer
+            // file's.
+            string fileNameWithoutAnswer = string.Format("{0:yyyyMMddHHmmss}_没答案.txt", DateTime.Now);
+            string filePathWithoutAnswer = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, fileNameWithoutAnswer);
+
+            using (StreamWriter sw = File.CreateText(filePathWithoutAnswer))
+            {
+                foreach (string problem in problems)
+                {
+                    // The problem text is cut at the first '=', which only ever appears in the " =
+                    // " separator, so the expression part is kept without its answer.
+                    string expression = problem.Substring(0, problem.IndexOf('='));
+                    sw.WriteLine(expression.Trim() + " =");
+                    sw.WriteLine();
+                }
+            }
+            Console.WriteLine(string.Format("已生成 {0} 条数学题目，文件保存在 {1} 和 {2} 中。", numPeoblems, filePathWithAnswer, filePathWithoutAnswer));
+        }
+    }
+}
