@@ -30,10 +30,9 @@ namespace automath
                     numPeoblems = int.Parse(data["Settings"]["NumProblems"]);
                     minValue = int.Parse(data["Settings"]["MinValue"]);
                     maxValue = int.Parse(data["Settings"]["MaxValue"]);
-                    // Only the first character of each comma-separated item is kept, so spaces in
-                    // the setting become operators; an empty item throws and lands in the catch
-                    // below.
-                    operators = data["Settings"]["Operators"].Split(',').Select(c => c[0]).ToArray();
+                    // Each comma-separated item is trimmed and its first character kept; an empty or
+                    // blank item throws and lands in the catch below.
+                    operators = data["Settings"]["Operators"].Split(',').Select(c => c.Trim()[0]).ToArray();
                 }
                 catch(Exception ex)
                 {
@@ -71,8 +70,10 @@ namespace automath
                         answer = (num1 * num2).ToString();
                         break;
                     case '/':
-                        // A zero divisor is possible when the range includes 0 and throws
-                        // DivideByZeroException. Integer division truncates: 17 ÷ 5 gives 3 ... 2.
+                        // A zero divisor is drawn again while the range holds another value.
+                        // Integer division truncates: 17 ÷ 5 gives 3 ... 2.
+                        while (num2 == 0 && minValue != maxValue)
+                            num2 = random.Next(minValue, maxValue + 1);
                         int quotient = num1 / num2;
                         int remainder = num1 % num2;
                         expression = string.Format("{0} ÷ {1}", num1, num2);
@@ -83,7 +84,8 @@ namespace automath
                 problems.Add(expression + " = " + answer);
             }
             
-            string fileNameWithAnswer = string.Format("{0:yyyyMMddHHmmss}_有答案.txt", DateTime.Now);
+            DateTime now = DateTime.Now;
+            string fileNameWithAnswer = string.Format("{0:yyyyMMddHHmmss}_有答案.txt", now);
             string filePathWithAnswer = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, fileNameWithAnswer);
 
             using (StreamWriter sw = File.CreateText(filePathWithAnswer))
@@ -94,9 +96,7 @@ namespace automath
                 }
             }
 
-            // DateTime.Now is read again, so this timestamp can differ by a second from the answer
-            // file's.
-            string fileNameWithoutAnswer = string.Format("{0:yyyyMMddHHmmss}_没答案.txt", DateTime.Now);
+            string fileNameWithoutAnswer = string.Format("{0:yyyyMMddHHmmss}_没答案.txt", now);
             string filePathWithoutAnswer = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, fileNameWithoutAnswer);
 
             using (StreamWriter sw = File.CreateText(filePathWithoutAnswer))
