@@ -21,12 +21,12 @@ namespace automath
             {
                 ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
                 var parser = new IniParser.FileIniDataParser();
-                IniData data = parser.ReadFile(configFilePath);
 
                 // Settings are assigned one at a time, so a parse failure keeps those already read
                 // and leaves the rest at their defaults.
                 try
                 {
+                    IniData data = parser.ReadFile(configFilePath);
                     numPeoblems = int.Parse(data["Settings"]["NumProblems"]);
                     minValue = int.Parse(data["Settings"]["MinValue"]);
                     maxValue = int.Parse(data["Settings"]["MaxValue"]);
@@ -42,6 +42,19 @@ namespace automath
             else
             {
                 Console.WriteLine("找不到配置文件，请检查！");
+            }
+
+            // Random.Next needs the smaller bound first, so bounds given the other way round are
+            // swapped.
+            if (minValue > maxValue)
+                (minValue, maxValue) = (maxValue, minValue);
+            // A range of only 0 holds no divisor, so division is left out.
+            if (minValue == 0 && maxValue == 0)
+                operators = operators.Where(o => o != '/').ToArray();
+            if (operators.Length == 0)
+            {
+                Console.WriteLine("数值范围只有 0，无法出除法题，请检查配置文件！");
+                return;
             }
 
             List<string> problems = new List<string>();

@@ -64,6 +64,8 @@ namespace automath.Tests
             var (_, problems) = Run("[Settings]\nNumProblems=300\nMinValue=0\nMaxValue=4\nOperators=+, -, *, /\n");
             Assert.Equal(300, problems.Count);
             AssertRange(problems, 0, 4, "*+-÷");
+            (_, problems) = Run("[Settings]\nNumProblems=300\nMinValue=0\nMaxValue=0\nOperators=+, /\n");
+            AssertRange(problems, 0, 0, "+");
         }
 
         [Fact]
@@ -82,6 +84,9 @@ namespace automath.Tests
             Assert.Contains("无法解析配置文件", output);
             Assert.Equal(400, problems.Count);
             AssertRange(problems, 1, 20, "*+-÷");
+            (output, problems) = Run("[Settings]\nNumProblems 400\n");
+            Assert.Contains("无法解析配置文件", output);
+            Assert.Equal(50, problems.Count);
         }
     }
 }
