@@ -11,7 +11,7 @@ namespace automath
     {
         static void Main(string[] args)
         {
-            int numPeoblems = 50;
+            int numProblems = 50;
             int minValue = 1;
             int maxValue = 20;
             char[] operators = { '+', '-', '*', '/' };
@@ -27,7 +27,7 @@ namespace automath
                 try
                 {
                     IniData data = parser.ReadFile(configFilePath);
-                    numPeoblems = int.Parse(data["Settings"]["NumProblems"]);
+                    numProblems = int.Parse(data["Settings"]["NumProblems"]);
                     minValue = int.Parse(data["Settings"]["MinValue"]);
                     maxValue = int.Parse(data["Settings"]["MaxValue"]);
                     // Each comma-separated item is trimmed and its first character kept; an empty or
@@ -60,7 +60,7 @@ namespace automath
             List<string> problems = new List<string>();
             Random random = new Random();
 
-            for (int i = 0; i < numPeoblems; i++)
+            for (int i = 0; i < numProblems; i++)
             {
                 // The upper bound of Random.Next is exclusive, so adding 1 makes maxValue
                 // reachable; with the defaults both operands fall in 1 to 20.
@@ -123,7 +123,7 @@ namespace automath
                     sw.WriteLine();
                 }
             }
-            Console.WriteLine(string.Format("已生成 {0} 条数学题目，文件保存在 {1} 和 {2} 中。", numPeoblems, filePathWithAnswer, filePathWithoutAnswer));
+            Console.WriteLine(string.Format("已生成 {0} 条数学题目，文件保存在 {1} 和 {2} 中。", numProblems, filePathWithAnswer, filePathWithoutAnswer));
         }
     }
 }
