@@ -83,9 +83,9 @@ namespace automath
                         answer = (num1 * num2).ToString();
                         break;
                     case '/':
-                        // A zero divisor is drawn again while the range holds another value.
+                        // A zero divisor is drawn again; a range of only 0 never gets here.
                         // Integer division truncates: 17 ÷ 5 gives 3 ... 2.
-                        while (num2 == 0 && minValue != maxValue)
+                        while (num2 == 0)
                             num2 = random.Next(minValue, maxValue + 1);
                         int quotient = num1 / num2;
                         int remainder = num1 % num2;
